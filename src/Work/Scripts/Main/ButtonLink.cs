@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ButtonLink : MonoBehaviour 
+{
+    public string link;
+
+	public void OnClick()
+    {
+        Application.OpenURL(link);
+    }
+}
