@@ -65,9 +65,9 @@ public class InputManager : MonoBehaviour
         if (Ball.GetReachedEndRatio() >= 1 && !AvatarCharacter.instance.IsDead())
         {
             AvatarCharacter.SetState(!LevelManager.instance.floaters.Any(x => !x.isOkay)
-                ? AvatarCharacter.CharacterState.Happy
+                ? AvatarCharacter.CharacterState.Won
                 : ((MasterFlow.currentLevel + (int)(PlayerData.GetMaxLevel() * 1f * Mathf.PI * 100000f)) % 2 != 0
-                    ? AvatarCharacter.CharacterState.Dying
+                    ? AvatarCharacter.CharacterState.Crying
                     : AvatarCharacter.CharacterState.Dead));
 
             if (!LevelManager.instance.floaters.Any(x => !x.isOkay) && !hasWon)

@@ -149,6 +149,18 @@ public class LevelGeometry : MonoBehaviour
     #endregion
 
     #region FUNCTIONS
+    void OnValidate()
+    {
+        if (autoBakeAll) { autoBakeAll = false; autoBakePhaseOne = true; autoBakePhaseTwo = true; }
+        if (autoBakePhaseOne) { autoBakePhaseOne = false; bakeMesh = true; bakeField = true; }
+        if (autoBakePhaseTwo) { autoBakePhaseTwo = false; bakeWeight = true; bakeFinalNodesGroups = true; bakeColumns = true; }
+
+        BakeMesh();
+        BakeField();
+        BakeWeight();
+        BakefinalNodesGroups();
+        BakeColumns();
+    }
     private void BakeMesh()
     {
         if (bakeMesh)

@@ -65,7 +65,7 @@ public class LevelManager : MonoBehaviour
         var cnt = 0;
         foreach (var floater in floaters)
         {
-            if (floater.type == Floater.Type.Box)
+            if (floater.type == Floater.Type.Goal)
             {
                 floater.spriteRenderer.sprite = MasterFlow.levelBoxSprites[cnt % MasterFlow.levelBoxSprites.Count];
             }
@@ -149,6 +149,12 @@ public class LevelManager : MonoBehaviour
                 return i;
         }
         return 0;
+    }
+
+    void OnValidate()
+    {
+        GenerateCombinations();
+        GenerateGeometryTranslations();
     }
 
     void GenerateCombinations()

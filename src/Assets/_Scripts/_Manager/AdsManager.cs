@@ -46,7 +46,7 @@ public class AdsManager : MonoBehaviour
     }
     public static bool AdsEnabled()
     {
-        if (InternetChecker.appStatus == InternetChecker.AppStatus.OFFLINE)
+        if (InternetChecker.appStatus == InternetChecker.Status.Disconnected)
             return false;
         if (PlayerData.GetPlayerVIP())
             return false;

@@ -111,7 +111,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
     }
     public static bool IAPEnabled()
     {
-        if (InternetChecker.appStatus == InternetChecker.AppStatus.OFFLINE)
+        if (InternetChecker.appStatus == InternetChecker.Status.Disconnected)
             return false;
         if (m_StoreController == null)
             return false;

@@ -19,6 +19,16 @@ public class LevelManifest : ScriptableObject
 
     void OnValidate()
     {
+        if (!rebakeManifest)
+            return;
+
+        int buildIndex = minIndex;
+        foreach (LevelWorld world in allWorlds)
+            foreach (LevelGroup group in world.groups)
+                foreach (Level level in group.levels)
+                    level.buildIndex = buildIndex++;
+
+        rebakeManifest = false;
     }
 
     public List<Skin> GetSkins()
@@ -146,6 +156,12 @@ public class LevelWorld
 
     public int totalLevelCount;
     public List<LevelGroup> groups;
+}
+
+[System.Serializable]
+public class LevelGroup
+{
+    public List<Level> levels;
 }
 
 [System.Serializable]
