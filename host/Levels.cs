@@ -37,7 +37,7 @@ public static partial class Scenes
             Wall("Floor", level, 0, -4.25f, 6.8f, 0.5f),
             Wall("LeftWall", level, -1.6f, -2.2f, 0.2f, 4.4f),
             Wall("RightWall", level, 1.6f, -2.5f, 0.2f, 3.8f),
-            Wall("Shelf", level, 1.15f, -2.5f, 0.7f, 0.2f)
+            Wall("Shelf", level, 1.15f, -2.8f, 0.7f, 0.2f)
         };
 
         var manager = Obj("LevelManager").AddComponent<LevelManager>();
@@ -51,7 +51,7 @@ public static partial class Scenes
         goal.spriteRenderer = Obj("Sprite", Obj("Pivot", box.transform).transform).AddComponent<SpriteRenderer>();
         goal.confetti = Blank(Obj("Confetti", box.transform).AddComponent<SFXConfettiLevelBox>());
         goal.confetti.height = 2; goal.confetti.minScale = 0.1f; goal.confetti.maxScale = 0.3f;
-        var avatar = Obj("Avatar", null, 1.2f, -2.3f).AddComponent<Floater>();
+        var avatar = Obj("Avatar", null, 1.2f, -2.6f).AddComponent<Floater>();
         avatar.type = Floater.Type.Avatar;
         manager.floaters = new List<Floater> { goal, avatar };
 

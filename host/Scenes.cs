@@ -24,20 +24,18 @@ public static partial class Scenes
         Engine.AddScene("Assets/Scenes/Levels/Desert_1_1.unity", DesertSlider);
     }
 
-    static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0)
+    // a scene holds local values: placed under its parent, at (x, y), unscaled and unrotated there
+    static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0, bool ui = false)
     {
-        var go = new GameObject(name);
+        var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
         if (parent != null) go.transform.parent = parent;
         go.transform.localPosition = new Vector3(x, y, 0);
+        go.transform.localRotation = Quaternion.identity;
+        go.transform.localScale = Vector3.one;
         return go;
     }
 
-    static GameObject UI(string name, Transform parent)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        if (parent != null) go.transform.parent = parent;
-        return go;
-    }
+    static GameObject UI(string name, Transform parent) => Obj(name, parent, ui: true);
 
     static Text Label(string name, Transform parent) => UI(name, parent).AddComponent<Text>();
     static Image Img(string name, Transform parent) => UI(name, parent).AddComponent<Image>();

@@ -193,7 +193,7 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             for (var t = type; t != null && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (var fi in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!fi.IsInitOnly && !fi.IsNotSerialized && (t.Assembly == engine || fi.IsPublic || fi.IsDefined(typeof(SerializeField), false)))
+                    if (!fi.IsInitOnly && !fi.IsDefined(typeof(NonSerializedAttribute), false) && (t.Assembly == engine || fi.IsPublic || fi.IsDefined(typeof(SerializeField), false)))
                         list.Add(fi);
             return cache[type] = list.ToArray();
         }
