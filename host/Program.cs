@@ -17,6 +17,7 @@ public static class Program
         Scenes.Register();
         Engine.SceneLoading += index => Console.WriteLine("== scene " + index + ": " + SceneUtility.GetScenePathByBuildIndex(index));
         Engine.Boot();
+        Engine.Frame();  // the first frame is shown before the player can touch it
         for (string line; (line = Console.ReadLine()) != null;) Command(line.Trim());
         Engine.Quit();
     }
@@ -27,15 +28,19 @@ public static class Program
         if (words.Length == 0 || line.StartsWith("#")) return;
         string rest = words.Length > 1 ? words[1].Trim() : "";
         Console.WriteLine("> " + line);
-        switch (words[0])
+        try
         {
-            case "wait": Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
-            case "click": Click(rest); break;
-            case "draw": Draw(rest); break;
-            case "show": Show(rest); break;
-            case "prefs": foreach (var key in PlayerPrefs.All()) Console.WriteLine(key.Key + " = " + key.Value); break;
-            default: Console.WriteLine("unknown command: " + words[0]); break;
+            switch (words[0])
+            {
+                case "wait": Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+                case "click": Click(rest); break;
+                case "draw": Draw(rest); break;
+                case "show": Show(rest); break;
+                case "prefs": foreach (var key in PlayerPrefs.All()) Console.WriteLine(key.Key + " = " + key.Value); break;
+                default: Console.WriteLine("unknown command: " + words[0]); break;
+            }
         }
+        catch (Exception e) { Console.WriteLine("EXCEPTION in " + line + ": " + e); }
     }
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;

@@ -89,6 +89,7 @@ public static partial class Scenes
         flow.levelManifest = levels = Levels();
         flow.boxSprites = new List<Sprite> { new Sprite { name = "boxA" }, new Sprite { name = "boxB" }, new Sprite { name = "boxC" } };
         flow.waterLevelColor = new Color(1, 1, 1, 0.5f);
+        flow.debugLevelName = true;
 
         flow.canvas = UI("HUD", root.transform).AddComponent<Canvas>();
         Img("Transition", flow.canvas.transform);

@@ -193,5 +193,6 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
         PlayerData.SetTotalMonetSpent(PlayerData.GetTotalMoneySpent() + sum);
         PlayerData.SetPlayerCurrency(curr);
+        AnalyticsManager.HasSpentMoney_Sum();
     }
 }
