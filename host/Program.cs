@@ -70,8 +70,8 @@ public static class Program
         if (camera == null) { Console.WriteLine("no camera to draw in"); return; }
         var screen = points.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(','))
             .Select(p => camera.WorldToScreenPoint(new Vector3(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture), 0))).ToList();
-        foreach (var point in screen) { Input.SetMouse(point, true); Engine.Frame(); }
-        Input.SetMouse(screen.Last(), false);
+        foreach (var point in screen) { Input.SetMouse(new Vector3(point.x, point.y, 0), true); Engine.Frame(); }
+        Input.SetMouse(new Vector3(screen.Last().x, screen.Last().y, 0), false);
         Engine.Frame();
     }
 }

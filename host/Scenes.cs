@@ -268,6 +268,7 @@ public static partial class Scenes
         store.content = (RectTransform)UI("Content", canvas.transform).transform;
         store.content.sizeDelta = new Vector2(405, 1400);
         store.slider = (RectTransform)UI("Slider", canvas.transform).transform;
+        store.slider.sizeDelta = new Vector2(405, 600);
         store.downButton = Btn("DownButton", canvas.transform, store.ScrollToBottom).transform;
         store.bottomGradient = Img("BottomGradient", canvas.transform);
         store.topGradient = Img("TopGradient", canvas.transform);

@@ -164,7 +164,7 @@ public class AnalyticsManager : MonoBehaviour
                     sum = list[i - 1] + 1;
                     HasOpenedApp_Sum(sum);
 
-                    milestone = list[i];
+                    milestone = list[i] + 1;
 
                     break;
                 }
