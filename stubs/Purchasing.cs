@@ -48,7 +48,6 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id, storeSpecificId;
-        public ProductType type;
     }
 
     public class ProductMetadata
@@ -85,7 +84,7 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
             if (products.WithID(id) == null)
-                products.all.Add(new Product { definition = new ProductDefinition { id = id, storeSpecificId = storeIDs?.FirstOrDefault().Key ?? id, type = type } });
+                products.all.Add(new Product { definition = new ProductDefinition { id = id, storeSpecificId = storeIDs?.FirstOrDefault().Key ?? id } });
             return this;
         }
     }

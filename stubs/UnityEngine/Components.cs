@@ -178,7 +178,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => values[name] = value;
         public Color GetColor(string name) => values.TryGetValue(name, out var v) ? (Color)v : Color.white;
         public float GetFloat(string name) => values.TryGetValue(name, out var v) ? (float)v : 0;
-        public Texture GetTexture(string name) => values.TryGetValue(name, out var v) ? (Texture)v : null;
     }
 
     public class Renderer : Behaviour

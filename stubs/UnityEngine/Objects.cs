@@ -91,7 +91,6 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -185,7 +184,7 @@ namespace UnityEngine
         static readonly Assembly engine = typeof(Object).Assembly;
         static readonly Dictionary<Type, FieldInfo[]> cache = new Dictionary<Type, FieldInfo[]>();
 
-        static bool Serializable(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !typeof(Delegate).IsAssignableFrom(t);
+        static bool Serializable(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !typeof(Delegate).IsAssignableFrom(t);
 
         static FieldInfo[] Fields(Type type)
         {
@@ -228,7 +227,6 @@ namespace UnityEngine
             clone.name = source.name + "(Clone)";
             clone.transform.position = position ?? source.transform.position;
             clone.transform.rotation = rotation ?? source.transform.rotation;
-            clone.transform.localScale = source.transform.lossyScale;
             foreach (var (from, to) in pairs)
             {
                 if (from is Behaviour b) ((Behaviour)to).enabled = b.enabled;

@@ -26,7 +26,7 @@ namespace UnityEngine.UI
 
     public class Text : Graphic { public string text = ""; }
     public class Image : Graphic { public Sprite sprite; }
-    public class RawImage : Graphic { public Texture texture; public Rect uvRect = new Rect(0, 0, 1, 1); }
+    public class RawImage : Graphic { public Rect uvRect = new Rect(0, 0, 1, 1); }
     public class Canvas : Behaviour { public int sortingOrder; }
 
     public class Button : Behaviour
