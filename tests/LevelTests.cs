@@ -82,6 +82,19 @@ public class LevelTests
     }
 
     [Fact]
+    public void ProgressBar_ShowsTheStagesOfTheGroup_DoneUpToThisOne()
+    {
+        var bar = MasterFlow.instance.progressBar;
+        Game.Level(1);
+        Assert.Equal(new[] { true, true, false, false, false }, bar.levelsImgs.Select(i => i.enabled));
+        Assert.Equal(new[] { bar.completed, bar.completed }, bar.levelsImgs.Take(2).Select(i => i.sprite));
+        Game.Level(0);
+        Assert.Equal(new[] { bar.completed, bar.uncompleted }, bar.levelsImgs.Take(2).Select(i => i.sprite));
+        Game.Level(2);
+        Assert.DoesNotContain(bar.levelsImgs, i => i.enabled);
+    }
+
+    [Fact]
     public void Store_ScrollingMovesTheBackgroundAndShowsTheTopGradient()
     {
         Game.Menu(MasterFlow.MenuScene.Store);

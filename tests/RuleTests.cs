@@ -65,6 +65,11 @@ public class RuleTests
 
         var worlds = Object.FindObjectsOfType<MapButtonWorld>().OrderBy(w => w.name).ToArray();
         var (desert, forest) = (worlds[0], worlds[1]);
+        Engine.Frame();
+        Assert.Equal(MasterFlow.allSkins[0].colors[0], forest.backgroundImage.color);
+        Assert.Equal("Forest", forest.decorImage.sprite.name);
+        Assert.False(forest.lockIconImage.enabled);
+        Assert.True(desert.lockIconImage.enabled);
         float expanded = desert.targetParentAnchoredPosition.y;
         forest.Expand();
         Assert.False(forest.expanded);
@@ -116,7 +121,8 @@ public class RuleTests
         void Buy(string sku) => Assert.Equal(PurchaseProcessingResult.Complete, IAPManager.instance.ProcessPurchase(new PurchaseEventArgs(store.products.WithID(sku))));
         Assert.Contains("inapp_orders", Game.Output(() => Buy("coins_chest")));
         Assert.Equal(2000, PlayerData.GetPlayerCoins());
-        Buy("color_lava");
+        PlayerData.SetTotalMonetSpent(1.5f);
+        Assert.Contains("FACEBOOK -- spent_1currency", Game.Output(() => Buy("color_lava")));
         Assert.Contains("FF661A", PlayerData.GetAllWaterColors());
         VIPManager.MainScreenShow(true);
         Buy("vip_weekly");
