@@ -45,11 +45,10 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>The live objects of the loaded scenes, active or not.</summary>
-        public static IEnumerable<GameObject> Objects() => Live();
-
         internal static void Register(GameObject go) => objects.Add(go);
-        internal static IEnumerable<GameObject> Live() => objects.Where(g => !g.destroyed && !g.asset);
+
+        /// <summary>The live objects of the loaded scenes, active or not.</summary>
+        public static IEnumerable<GameObject> Objects() => objects.Where(g => !g.destroyed && !g.asset);
         internal static GameObject Root(Object o)
         {
             var t = (o as GameObject)?.transform ?? ((Component)o).transform;
@@ -131,7 +130,7 @@ namespace UnityEngine
 
         internal static void StopCoroutines(MonoBehaviour owner) => jobs.RemoveAll(j => j.owner == (object)owner && j.routine != null);
 
-        static List<MonoBehaviour> Behaviours() => Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(c => !c.destroyed).ToList();
+        static List<MonoBehaviour> Behaviours() => Objects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(c => !c.destroyed).ToList();
 
         /// <summary>One frame of the player loop.</summary>
         public static void Frame()
@@ -149,7 +148,7 @@ namespace UnityEngine
                 }
             }
             foreach (var c in Behaviours().Where(c => c.started && c.enabled && !c.destroyed)) Message(c, "Update");
-            foreach (var a in Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Animator>().ToList()) a.Tick();
+            foreach (var a in Objects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Animator>().ToList()) a.Tick();
 
             var due = jobs.Where(j => j.frame < frame && Time.time + 1e-5f >= j.due).ToList();
             jobs = jobs.Except(due).ToList();
@@ -186,7 +185,7 @@ namespace UnityEngine
         static void LoadNow(int index)
         {
             pendingScene = -1;
-            foreach (var go in Live().Where(g => !Root(g).keep).ToList()) DestroyNow(go);
+            foreach (var go in Objects().Where(g => !Root(g).keep).ToList()) DestroyNow(go);
             objects.RemoveAll(g => g.destroyed);
             toDestroy.RemoveAll(o => o.destroyed);
             activeScene = index;

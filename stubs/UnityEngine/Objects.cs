@@ -27,7 +27,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Serializer.Instantiate(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Serializer.Instantiate(original, position, rotation);
         public static T[] FindObjectsOfType<T>() where T : Object =>
-            Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
+            Engine.Objects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
     }
 
     public sealed class GameObject : Object
