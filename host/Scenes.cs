@@ -61,7 +61,7 @@ public static partial class Scenes
     }
 
     // what the editor does when a bake or generate flag is ticked in the inspector
-    static void Validate(object o) => o.GetType().GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, null);
+    public static void Validate(object o) => o.GetType().GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, null);
 
     static Camera MainCamera(float size)
     {

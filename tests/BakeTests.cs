@@ -36,7 +36,7 @@ public class BakeTests
         geometry.diameter = 0.2f;
         geometry.columnDiamter = 0.25f;
         geometry.autoBakeAll = true;
-        Editor.Validate(geometry);
+        Scenes.Validate(geometry);
         return geometry;
     }
 
@@ -90,7 +90,7 @@ public class BakeTests
             manager.obstacles.Add(obstacle);
         }
         manager.generateCombinations = true;
-        Editor.Validate(manager);
+        Scenes.Validate(manager);
 
         Assert.Equal(new[] { "", "0", "1", "0,1" }, manager.combinations.Select(c => string.Join(",", c.indexList)));
         Assert.Equal("-default-", manager.combinations[0].name);
@@ -99,7 +99,7 @@ public class BakeTests
         var geometries = new[] { Bake(root, 2), Bake(root, 1.5f), Bake(root, 2), Bake(root, 1) };
         for (int i = 0; i < 4; i++) manager.combinations[i].geometry = geometries[i];
         manager.generateGeometryTranslations = true;
-        Editor.Validate(manager);
+        Scenes.Validate(manager);
 
         var from = geometries[1].nodes;
         var to = geometries[3].nodes;

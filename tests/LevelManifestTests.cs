@@ -38,7 +38,7 @@ public class LevelManifestTests
         manifest.minIndex = 3;
         manifest.rebakeManifest = true;
 
-        Editor.Validate(manifest);
+        Scenes.Validate(manifest);
 
         Assert.Equal(Enumerable.Range(3, 8), manifest.GetLevelsLinked().Select(l => l.scene_BuildIndex));
         Assert.False(manifest.rebakeManifest);
