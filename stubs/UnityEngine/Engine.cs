@@ -130,8 +130,6 @@ namespace UnityEngine
 
         internal static void StopCoroutines(MonoBehaviour owner) => jobs.RemoveAll(j => j.owner == (object)owner && j.routine != null);
 
-        static List<MonoBehaviour> Behaviours() => Objects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(c => !c.destroyed).ToList();
-
         /// <summary>One frame of the player loop.</summary>
         public static void Frame()
         {
@@ -141,14 +139,14 @@ namespace UnityEngine
             for (bool again = true; again;)
             {
                 again = false;
-                foreach (var c in Behaviours().Where(c => c.awoken && !c.started && c.enabled))
+                foreach (var c in Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.awoken && !c.started && c.enabled))
                 {
                     c.started = true; again = true;
                     Message(c, "Start");
                 }
             }
-            foreach (var c in Behaviours().Where(c => c.started && c.enabled && !c.destroyed)) Message(c, "Update");
-            foreach (var a in Objects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Animator>().ToList()) a.Tick();
+            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.started && c.enabled)) Message(c, "Update");
+            foreach (var a in Object.FindObjectsOfType<Animator>()) a.Tick();
 
             var due = jobs.Where(j => j.frame < frame && Time.time + 1e-5f >= j.due).ToList();
             jobs = jobs.Except(due).ToList();
@@ -158,7 +156,7 @@ namespace UnityEngine
                 if (j.routine != null) Step(j); else j.run();
             }
 
-            foreach (var c in Behaviours().Where(c => Method(c.GetType(), "OnRenderImage") != null)) Message(c, "OnRenderImage", new RenderTexture(), new RenderTexture());
+            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>().Where(c => Method(c.GetType(), "OnRenderImage") != null)) Message(c, "OnRenderImage", new RenderTexture(), new RenderTexture());
 
             foreach (var o in toDestroy.ToList()) DestroyNow(o);
             toDestroy.Clear();
@@ -176,7 +174,7 @@ namespace UnityEngine
 
         public static void Quit()
         {
-            foreach (var c in Behaviours()) Message(c, "OnApplicationQuit");
+            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>()) Message(c, "OnApplicationQuit");
             PlayerPrefs.Flush();
         }
 
