@@ -153,7 +153,8 @@ public class JobTests
         string output = RunOn(Save(("coins", 200)), "wait 2", "show Coins", "show StoreButton/Notification", "show DebugConsole",
             "click AudioButton", "show AudioButton/SoundOnly", "click AudioButton", "click AudioButton", "click AudioButton", "show AudioButton/AllOn",
             "click StoreButton", "wait 1", "show MapButton", "click BackButton", "wait 1.5",
-            OpenFirstLevel, "wait 1.5", "show ProgressText", "click MapButton", "wait 1.5");
+            OpenFirstLevel, "wait 1.5", "show ProgressText", "click MapButton", "wait 1.5",
+            "click worldButton_Desert/PayCoins", "wait 2", "show Coins");
         Assert.Contains("Coins: active \"200\"", output);
         Assert.Contains("Notification: active", output);
         Assert.Contains("DebugConsole: active \"\\nMap\"", output);
@@ -164,6 +165,7 @@ public class JobTests
         Assert.Contains("== scene 1", output.After("click BackButton"));
         Assert.Contains("ProgressText: active \"1/2\"", output);
         Assert.Contains("== scene 1", output.After("click MapButton"));
+        Assert.Contains("Coins: active \"000\"", output.After("click worldButton_Desert/PayCoins"));
     }
 
     [Fact]

@@ -204,7 +204,8 @@ public class MasterFlow : MonoBehaviour{ //Master Flow controls gameplay logic
                             (debugLevelName ? "\n" + SceneManager.GetActiveScene().name : "") +
                             "";
 
-        coins = Mathf.CeilToInt(Mathf.Lerp(coins, PlayerData.GetPlayerCoins(), Time.deltaTime * 5));
+        float nextCoins = Mathf.Lerp(coins, PlayerData.GetPlayerCoins(), Time.deltaTime * 5);
+        coins = nextCoins > coins ? Mathf.CeilToInt(nextCoins) : Mathf.FloorToInt(nextCoins);
         instance.coinsLabel.text = coins.ToString("000") + "";
 
         bool isInTransition = !sceneTransitionAnimator.GetCurrentAnimatorStateInfo(0).IsName("idle");
