@@ -75,6 +75,31 @@ public class BakeTests
         Assert.Equal(15, geometry.columns.Count);
         for (int c = 0; c < geometry.columns.Count; c++)
             Assert.All(geometry.columns[c].groups.SelectMany(g => g.indexes), i => Assert.InRange(nodes[i].position.x, -1.8f + 0.25f * c, -1.8f + 0.25f * (c + 1) + 0.001f));
+        Assert.Equal(Enumerable.Range(0, nodes.Count), geometry.columns.SelectMany(c => c.groups.SelectMany(g => g.indexes)).OrderBy(i => i));
+        for (int c = 0; c < geometry.columns.Count; c++)
+            Assert.Same(geometry.columns[c], geometry.GetColumn(System.Math.Min(-1.8f + 0.25f * c + 0.125f, 1.79f)));
+
+        var apart = geometry.finalNodes.Where((_, k) => k % 3 == 0).ToList();
+        Assert.Equal(apart.Count, geometry.GetNodeGroups(apart).Count);
+    }
+
+    [Fact]
+    public void RebakingWeightsAfterNewFinalNodesGivesTheWeightsOfAFreshBake()
+    {
+        var root = Root();
+        var rebaked = Bake(root, 2);
+        var left = rebaked.finalNodes.Where(i => rebaked.nodes[i].position.x < 0).ToList();
+        rebaked.finalNodes = left;
+        rebaked.bakeWeight = true;
+        Scenes.Validate(rebaked);
+
+        var fresh = Bake(root, 2);
+        fresh.autoBakePhaseOne = true;
+        Scenes.Validate(fresh);
+        fresh.finalNodes = left;
+        fresh.autoBakePhaseTwo = true;
+        Scenes.Validate(fresh);
+        Assert.Equal(fresh.nodes.Select(n => n.weight), rebaked.nodes.Select(n => n.weight));
     }
 
     [Fact]

@@ -69,6 +69,12 @@ public class JobTests
         Assert.Contains("coins = 20\n", output);
         Assert.Contains("levelsCompleted = 1_0_2_\n", output);
         Assert.Contains("mapWorldSelected = 1\n", output);
+
+        string last = RunOn(Save(("mapWorldMaxUnlocked", 1)), "click worldButton_Desert/levelButton_0", "wait 1.5", WinLoop, "wait 5",
+            "show WinPopUp/Amount", Next, "wait 1.5", "prefs");
+        Assert.Contains("Amount: active \"+25\"", last);
+        Assert.Contains("== scene 1: Assets/Scenes/Map.unity", last.After(Next));
+        Assert.Contains("levelsCompleted = 3_\n", last);
     }
 
     [Fact]

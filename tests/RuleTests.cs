@@ -1,7 +1,9 @@
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The rules, branches and error paths the jobs rest on, in the shared booted game.
@@ -41,6 +43,33 @@ public class RuleTests
         Assert.Equal(30, PlayerData.GetPlayerCoins());
         Assert.True(PlayerData.AllLevelsCompletedContains(2));
         Assert.Equal("2_", PlayerData.GetString("levelsCompleted"));
+
+        var culture = CultureInfo.CurrentCulture;
+        var dayFirst = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        dayFirst.DateTimeFormat.ShortDatePattern = "dd.MM.yyyy";
+        dayFirst.DateTimeFormat.DateSeparator = ".";
+        CultureInfo.CurrentCulture = dayFirst;
+        try
+        {
+            PlayerData.SetVIPCollectDate();
+            PlayerData.LoadData();
+            Assert.InRange(PlayerData.GetVipCollectTimeInSeconds_Remaining24H(), 24 * 3600 - 60, 24 * 3600);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
+
+    [Fact]
+    public void Start_AMasterSceneLoadedAgainKeepsThePersistentMasterFlowAndItsAudio()
+    {
+        Game.Menu(MasterFlow.MenuScene.Map);
+        var master = MasterFlow.instance;
+        SceneManager.LoadScene(0);
+        Engine.Run(0.5f);
+        Assert.Same(master, MasterFlow.instance);
+        Assert.True(VIPManager.instance != null);
+        Assert.Equal(15, MasterFlow.audioSources.Count);
+        Assert.All(MasterFlow.audioSources.Append(MasterFlow.themeMusic), s => Assert.Same(master.gameObject, s.gameObject));
+        Game.Menu(MasterFlow.MenuScene.Map);
     }
 
     [Fact]
@@ -122,7 +151,7 @@ public class RuleTests
         Assert.Contains("inapp_orders", Game.Output(() => Buy("coins_chest")));
         Assert.Equal(2000, PlayerData.GetPlayerCoins());
         PlayerData.SetTotalMonetSpent(1.5f);
-        Assert.Contains("FACEBOOK -- spent_1currency", Game.Output(() => Buy("color_lava")));
+        Assert.Contains("FACEBOOK -- spent_1 {", Game.Output(() => Buy("color_lava")));
         Assert.Contains("FF661A", PlayerData.GetAllWaterColors());
         VIPManager.MainScreenShow(true);
         Buy("vip_weekly");
@@ -159,7 +188,7 @@ public class RuleTests
         PlayerData.SetTotalSecondsPlayed(130);
         Twice("spent_minutes_2", () => typeof(AnalyticsManager).GetMethod("CheckTimers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(analytics, null));
         PlayerData.SetTotalMonetSpent(1.5f);
-        Twice("spent_1currency", AnalyticsManager.HasSpentMoney_Sum);
+        Twice("spent_1", AnalyticsManager.HasSpentMoney_Sum);
     }
 
     [Fact]

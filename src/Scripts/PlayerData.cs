@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
@@ -309,7 +310,7 @@ public class PlayerData : MonoBehaviour
     public static void SetVIPCollectDate()
     {
         vipCollectLastDate = DateTime.Now;
-        SetString("vip_collectDate", vipCollectLastDate.ToString("MM/dd/yyyy HH:mm:ss"));
+        SetString("vip_collectDate", vipCollectLastDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
     }
     #endregion
     #region CHARACTERS
@@ -530,11 +531,11 @@ public class PlayerData : MonoBehaviour
         }
 
         if (HasKey("vip_collectDate"))
-            vipCollectLastDate = Convert.ToDateTime(GetString("vip_collectDate"));
+            vipCollectLastDate = Convert.ToDateTime(GetString("vip_collectDate"), CultureInfo.InvariantCulture);
         else
         {
             vipCollectLastDate = DateTime.Now;
-            SetString("vip_collectDate", vipCollectLastDate.ToString("MM/dd/yyyy HH:mm:ss"));
+            SetString("vip_collectDate", vipCollectLastDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
         }
 
 

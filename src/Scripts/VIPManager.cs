@@ -15,6 +15,7 @@ public class VIPManager : MonoBehaviour
     void Start()
     {
 
+        if (instance != null) return;
         instance = this;
 
         bool shouldShow = !PlayerData.GetPlayerVIP();

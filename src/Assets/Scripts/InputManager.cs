@@ -212,6 +212,7 @@ public class InputManager : MonoBehaviour
                 MasterFlow.LoadLevel(MasterFlow.currentLevel+1, MasterFlow.SceneTransition.Flash);
             }
         }
+        else { PopUpManager.ActivatePopUpCheckpoint(); }
     }
 
     void ReloadScene(bool dead)

@@ -141,7 +141,7 @@ public class LevelGeometry : MonoBehaviour
         int i;
         float a = Mathf.Abs(gameAreaX.x - gameAreaX.y);
         posX /= a;
-        if (posX < 1) { i = Mathf.FloorToInt((columns.Count - 1) * posX); }
+        if (posX < 1) { i = Mathf.FloorToInt(posX * a / columnDiamter); }
         else { i = columns.Count - 1; }
         if (i < 0 || i >= columns.Count) { return null; }
         return columns[i];
@@ -398,6 +398,7 @@ public class LevelGeometry : MonoBehaviour
     {
         if (bakeWeight && nodes != null && finalNodes != null)
         {
+            foreach (Node n in nodes) { n.weight = -1; }
 
             foreach (int f in finalNodes)
             {
@@ -477,14 +478,14 @@ public class LevelGeometry : MonoBehaviour
                 {
                     if (i == columnAmt)
                     {
-                        if (n.position.x > minX + columnDiamter * (columnAmt - 1) && n.position.x <= maxX)
+                        if ((n.position.x > minX + columnDiamter * (columnAmt - 1) || i == 1 && n.position.x >= minX) && n.position.x <= maxX)
                         {
                             temp.Add(nodes.IndexOf(n));
                         }
                     }
                     else
                     {
-                        if (n.position.x > minX + columnDiamter * (i - 1) && n.position.x <= minX + columnDiamter * i)
+                        if ((n.position.x > minX + columnDiamter * (i - 1) || i == 1 && n.position.x >= minX) && n.position.x <= minX + columnDiamter * i)
                         {
                             temp.Add(nodes.IndexOf(n));
                         }
@@ -500,7 +501,7 @@ public class LevelGeometry : MonoBehaviour
     {
         if (indexes.Count <= 1) { return new List<List<int>> { indexes }; }
         List<List<int>> groups = new List<List<int>>();
-        for (int i = 0; i < indexes.Count; i++)
+        for (int i = 0, count = indexes.Count; i < count; i++)
         {
             List<int> tempGroup = PathfindFlood(indexes);
             if (tempGroup.Count == 0) { break; }

@@ -31,7 +31,7 @@ public class MoverButton : MonoBehaviour
         curve.maxX = transform.position.x + 0.4f;
         curve.minY = transform.position.y;
         RaycastHit2D hitresult = Physics2D.Raycast(transform.position, Vector2.up, 12f);
-        curve.maxY = hitresult.collider == null ? 12f : hitresult.point.y - 0.43f;
+        curve.maxY = hitresult.collider == null ? transform.position.y + 12f : hitresult.point.y - 0.43f;
         posX = 0;
 
     }

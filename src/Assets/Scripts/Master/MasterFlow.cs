@@ -113,7 +113,7 @@ public class MasterFlow : MonoBehaviour{ //Master Flow controls gameplay logic
             DontDestroyOnLoad(gameObject);
         }
         else{
-            Destroy(gameObject);
+            Destroy(gameObject); return;
         }
 
 
@@ -229,7 +229,7 @@ public class MasterFlow : MonoBehaviour{ //Master Flow controls gameplay logic
         PlayerData.AllLevelsCompletedAdd(allLevels[currentLevel].linked_firstLevelInGroupIndex);
 
         if (allLevels[currentLevel].manifest_totalGroupCountInWorld == allLevels[currentLevel].manifest_groupIndex + 1) {
-            PlayerData.SetMapWorldSelected(allLevels[currentLevel].manifest_WorldIndex + 1);
+            PlayerData.SetMapWorldSelected(Mathf.Min(allLevels[currentLevel].manifest_WorldIndex + 1, allLevelsNested.Count - 1));
             LoadScene(MenuScene.Map, SceneTransition.Circle);
         }
         else{

@@ -338,7 +338,7 @@ public class AnalyticsManager : MonoBehaviour
 
         for (int i = 1; i < list.Count; i++)
         {
-            if (sum >= list[i-1] && sum < list[i] + 1)
+            if (sum >= list[i-1] && sum < list[i])
             {
                 sum = list[i - 1];
                 break;
@@ -348,7 +348,7 @@ public class AnalyticsManager : MonoBehaviour
             { return; }
 
         PlayerData.SetMoneySpentAnalytics((int)sum);
-        string key = "spent_" + sum + "currency";
+        string key = "spent_" + sum + curr;
         LogEvent(key, sum);
     }
 

@@ -28,6 +28,6 @@ public class IAPButton : MonoBehaviour
             button.enabled = (IAPManager.IAPEnabled() || storeTag.mode != StoreTag.Mode.IAP);
         }
         
-        image.color = IAPManager.IAPEnabled() ? originalColor : disabledColor;
+        image.color = button.enabled ? originalColor : disabledColor;
     }
 }
