@@ -47,8 +47,7 @@ public class Ball : MonoBehaviour
         allBalls.Add(this);
 
         wiggleRandomizer = Random.Range(0f,2f) * Mathf.PI;
-        int potato = Random.Range(0,2);
-        wiggleSign = potato%2 == 0 ? -1f : 1f;
+        wiggleSign = Random.Range(0,2) == 0 ? -1f : 1f;
 
         posBuffer = transform.position;
 
@@ -77,7 +76,7 @@ public class Ball : MonoBehaviour
 
         occupiedNodes.Clear();
 
-        float geometryNodesCount = LevelManager.activeGeometry.nodes.Count;
+        int geometryNodesCount = LevelManager.activeGeometry.nodes.Count;
 
         if(allBalls != null && allBalls.Count > 0)
         {
@@ -99,7 +98,7 @@ public class Ball : MonoBehaviour
                     index = LevelManager.TranslateIndexToActiveGeometry(keyIndex);
                 }
 
-                List<int> indexList = LevelGeometry.GetPathToKeyNode(ref index, (int) geometryNodesCount, out sinks).ToList();
+                List<int> indexList = LevelGeometry.GetPathToKeyNode(ref index, geometryNodesCount, out sinks).ToList();
 
                 var groups = LevelManager.activeGeometry.finalNodesGroups.Where(x => x.indexes.Contains(index)).ToList();
 
@@ -136,9 +135,9 @@ public class Ball : MonoBehaviour
 
                 if(!sinks)
                 {
-                    indexList = indexList.Concat(LevelGeometry.GetPathVolume(ref index,(int) geometryNodesCount)).ToList();
+                    indexList = indexList.Concat(LevelGeometry.GetPathVolume(ref index, geometryNodesCount)).ToList();
 
-                    List<int> answer = LevelGeometry.GetPathToKeyNode(ref index, (int) geometryNodesCount, out sinks).ToList();
+                    LevelGeometry.GetPathToKeyNode(ref index, geometryNodesCount, out sinks);
 
                     if(sinks)
                     {
