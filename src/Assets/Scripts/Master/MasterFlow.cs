@@ -280,13 +280,12 @@ public class MasterFlow : MonoBehaviour{ //Master Flow controls gameplay logic
         x = (int) x % 100;
         y = (int) y % 100;
         levelTextureOffset = new Vector2(x, y);
-        x = index;
-        levelColorR = allSkins[theme].colors[1 + ((int) x + 0) % 3];
-        levelColorG = allSkins[theme].colors[1 + ((int) x + 1) % 3];
-        levelColorB = allSkins[theme].colors[1 + ((int) x + 2) % 3];
-        levelTextureR = allSkins[theme].textures[((int) x + 0) % 3];
-        levelTextureG = allSkins[theme].textures[((int) x + 1) % 3];
-        levelTextureB = allSkins[theme].textures[((int) x + 2) % 3];
+        levelColorR = allSkins[theme].colors[1 + (index + 0) % 3];
+        levelColorG = allSkins[theme].colors[1 + (index + 1) % 3];
+        levelColorB = allSkins[theme].colors[1 + (index + 2) % 3];
+        levelTextureR = allSkins[theme].textures[(index + 0) % 3];
+        levelTextureG = allSkins[theme].textures[(index + 1) % 3];
+        levelTextureB = allSkins[theme].textures[(index + 2) % 3];
 
         levelBoxSprites[0] = instance.boxSprites[UnityEngine.Random.Range(0, instance.boxSprites.Count)];
         levelBoxSprites[1] = instance.boxSprites[UnityEngine.Random.Range(0, instance.boxSprites.Count)];
@@ -460,7 +459,7 @@ public class MasterFlow : MonoBehaviour{ //Master Flow controls gameplay logic
 
 
     public static string GetSceneNameByIndex(int index) {
-        return ((SceneUtility.GetScenePathByBuildIndex(index)).ToString().Split('/').ToList().LastOrDefault().Split('.')).ToList().FirstOrDefault();
+        return SceneUtility.GetScenePathByBuildIndex(index).Split('/').LastOrDefault().Split('.').FirstOrDefault();
     }
 
     public static int GetSceneIndexByName(string name) {
