@@ -101,9 +101,7 @@ public class PlayerData : MonoBehaviour
         }
 
         //DIVIDE PEN!
-        float val2 = val * (repeatPlay ? repeatPenalization : 1);
-
-        return (int)val2;
+        return (int)(val * (repeatPlay ? repeatPenalization : 1));
     }
     #endregion
     #region GENERIC
@@ -546,7 +544,7 @@ public class PlayerData : MonoBehaviour
         else
         {
             characters = new List<string>() { MasterFlow.instance.unlockables.characters[0].CodeName() };
-            string charsChain = MasterFlow.instance.unlockables.characters[0].CodeName(); SetString("characters", charsChain);
+            SetString("characters", MasterFlow.instance.unlockables.characters[0].CodeName());
         }
         selectedCharacter = HasKey("character") ? GetString("character") : MasterFlow.instance.unlockables.characters[0].CodeName(); SetString("character", selectedCharacter);
 
@@ -555,7 +553,7 @@ public class PlayerData : MonoBehaviour
         else
         {
             waterColors = new List<string>() { MasterFlow.instance.unlockables.colors[0].CodeName() };
-            string wColorsChain = MasterFlow.instance.unlockables.colors[0].CodeName(); SetString("waterColors", wColorsChain);
+            SetString("waterColors", MasterFlow.instance.unlockables.colors[0].CodeName());
         }
         selectedWaterColor = HasKey("waterColor") ? GetString("waterColor") : MasterFlow.instance.unlockables.colors[0].CodeName(); SetString("waterColor", selectedWaterColor);
 
