@@ -39,14 +39,14 @@ public class Map : MonoBehaviour
             }
             else
             {
-                GameObject _tempBut = Instantiate(worldButtons[0].transform.parent.gameObject);
-                _tempBut.transform.parent = worldButtons[0].transform.parent.parent;
+                GameObject newWorldButtonObj = Instantiate(worldButtons[0].transform.parent.gameObject);
+                newWorldButtonObj.transform.parent = worldButtons[0].transform.parent.parent;
 
-                _tempBut.transform.localScale = Vector3.one* scaleVal;
-                _tempBut.name = "worldButton_" + MasterFlow.allSkins[i].title;
-                MapButtonWorld _tempMB = _tempBut.transform.GetChild(1).GetComponent<MapButtonWorld>();
+                newWorldButtonObj.transform.localScale = Vector3.one* scaleVal;
+                newWorldButtonObj.name = "worldButton_" + MasterFlow.allSkins[i].title;
+                MapButtonWorld newWorldButtonComponent = newWorldButtonObj.transform.GetChild(1).GetComponent<MapButtonWorld>();
 
-                worldButtons.Add(_tempMB);
+                worldButtons.Add(newWorldButtonComponent);
 
             }
 

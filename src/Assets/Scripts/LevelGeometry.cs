@@ -169,7 +169,7 @@ public class LevelGeometry : MonoBehaviour
             float xMin = Mathf.Min(gameAreaX.x, gameAreaX.y); float xMax = Mathf.Max(gameAreaX.x, gameAreaX.y); float xDiff = xMax - xMin;
             float yMin = Mathf.Min(gameAreaY.x, gameAreaY.y); float yMax = Mathf.Max(gameAreaY.x, gameAreaY.y); float yDiff = (yMax - yMin) / 0.75f;
             List<Vector2> locations = new List<Vector2>();
-            List<Vector2> removedTiles = new List<Vector2>();
+            List<Vector2> keptTiles = new List<Vector2>();
             int xSteps = (int)(xDiff / a); int ySteps = (int)(yDiff / a);
 
             for (int x = 0; x < xSteps; x++)
@@ -195,7 +195,7 @@ public class LevelGeometry : MonoBehaviour
 
                 if (!removed)
                 {
-                    removedTiles.Add(loc);
+                    keptTiles.Add(loc);
                     Node n = new Node(loc);
                     nodes.Add(n);
 

@@ -274,7 +274,7 @@ public class MoverLeftRight : MonoBehaviour
             return ((Vector2)(transform.position - Camera.main.ScreenToWorldPoint(Input.mousePosition))).normalized;
         }
 
-        var balls = Ball.allBalls == null ? new List<Ball>() : Ball.allBalls.Where(n1 => n1.GetCurrentIndex() >= 0).Where(n2 => receptor.OverlapPoint(n2.transform.position)).ToList();
+        var balls = Ball.allBalls == null ? new List<Ball>() : Ball.allBalls.Where(ball => ball.GetCurrentIndex() >= 0).Where(ball => receptor.OverlapPoint(ball.transform.position)).ToList();
         int a = 0;
         foreach (var item in balls)
         {
@@ -285,9 +285,9 @@ public class MoverLeftRight : MonoBehaviour
 
         List<Vector2> directions;
         if (isPath)
-            directions = balls.Select(n3 => n3.GetDirection()).ToList();
+            directions = balls.Select(ball => ball.GetDirection()).ToList();
         else
-            directions = balls.Select(n3 => n3.GetDirection() * Mathf.Max(1, (receptor.transform.position - n3.transform.position).magnitude)).ToList();
+            directions = balls.Select(ball => ball.GetDirection() * Mathf.Max(1, (receptor.transform.position - ball.transform.position).magnitude)).ToList();
 
         var sum = directions.Aggregate(Vector2.zero, (total, next) => total + next).normalized * directions.Count * 5;
 
