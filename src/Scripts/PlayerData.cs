@@ -531,10 +531,7 @@ public class PlayerData : MonoBehaviour
         if (HasKey("vip_collectDate"))
             vipCollectLastDate = Convert.ToDateTime(GetString("vip_collectDate"), CultureInfo.InvariantCulture);
         else
-        {
-            vipCollectLastDate = DateTime.Now;
-            SetString("vip_collectDate", vipCollectLastDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
-        }
+            SetVIPCollectDate();
 
 
 
